@@ -154,7 +154,7 @@ public class Generator : MonoBehaviour {
 
         ReassignCracks_toShader(doCracks: false);
 
-        Vector4 wall_disp_offScale = new Vector4(UnityEngine.Random.Range(0, 1), UnityEngine.Random.Range(0, 1), UnityEngine.Random.Range(0.5f, 2.0f), UnityEngine.Random.Range(0.5f, 2.0f));
+        Vector4 wall_disp_offScale = new Vector4(UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.0f, 1.0f), UnityEngine.Random.Range(0.5f, 2.0f), UnityEngine.Random.Range(0.5f, 2.0f));
         Vector4 crack0_offset_scale = new Vector4(UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(0.7f, 3.5f), UnityEngine.Random.Range(0.7f, 3.5f));
         Vector4 crack1_offset_scale = new Vector4(UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(-0.25f, 0.25f), UnityEngine.Random.Range(0.7f, 3.5f), UnityEngine.Random.Range(0.7f, 3.5f));
         _wallMat.SetVector("_Crack0_offset_scale", crack0_offset_scale);

@@ -12,11 +12,7 @@ namespace UnityEngine {
 
         public static Vector3 forward => new Vector3(0, 0, 1);
 
-        public Vector3(float x, float y, float z) {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
+        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
@@ -30,23 +26,13 @@ namespace UnityEngine {
     public struct Vector4 {
         public float x, y, z, w;
 
-        public Vector4(float x, float y, float z, float w) {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     }
 
     public struct Quaternion {
         public float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w) {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion Euler(Vector3 euler) {
             return Multiply(Multiply(AngleAxis(euler.y, 0, 1, 0), AngleAxis(euler.x, 1, 0, 0)), AngleAxis(euler.z, 0, 0, 1));
@@ -80,23 +66,13 @@ namespace UnityEngine {
     public struct Color {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a) {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     public struct Rect {
         public float x, y, width, height;
 
-        public Rect(float x, float y, float width, float height) {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
     public static class Mathf {
