@@ -14,20 +14,23 @@ namespace UnityEngine {
 
     public class Texture : Object {
         internal byte[] pixels;
-        internal int channels = 4;
+        internal readonly int channels;
 
         public int width { get; protected set; }
         public int height { get; protected set; }
+
+        protected Texture(int width, int height, int channels) {
+            this.width = width;
+            this.height = height;
+            this.channels = channels;
+            pixels = new byte[width * height * channels];
+        }
     }
 
     public class Texture2D : Texture {
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear = false) {
-            this.width = width;
-            this.height = height;
-            channels = format == TextureFormat.RGB24 ? 3 : 4;
-            pixels = new byte[width * height * channels];
-        }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear = false)
+            : base(width, height, format == TextureFormat.RGB24 ? 3 : 4) { }
 
         public void LoadImage(byte[] data) {
             var image = ImageResult.FromMemory(data, (StbImageSharp.ColorComponents)channels);
@@ -60,11 +63,7 @@ namespace UnityEngine {
     public class RenderTexture : Texture {
         public static RenderTexture active;
 
-        public RenderTexture(int width, int height, int depth) {
-            this.width = width;
-            this.height = height;
-            pixels = new byte[width * height * channels];
-        }
+        public RenderTexture(int width, int height, int depth) : base(width, height, 4) { }
     }
 
     public class Material : Object {
