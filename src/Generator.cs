@@ -75,7 +75,7 @@ public class Generator : MonoBehaviour {
         _wallDisplace_texPath = Application.dataPath + "/_gm/Textures/Wall Perlin Noise/";
         _wallCracks_texPath = Application.dataPath + "/_gm/Textures/Cracks/";
 
-        _whiteTexture = new Texture2D(32, 32, TextureFormat.RGBA32, false); // white texture, makes cracks invisible
+        _whiteTexture = Texture2D.whiteTexture; // white texture, makes cracks invisible
         StartCoroutine(Lerp_crtn());
     }
 
@@ -125,6 +125,12 @@ public class Generator : MonoBehaviour {
                 // built. After an even pass, the same path replays from its start with cracks
                 // added.
                 if (iter % 2 != 0) { 
+                    // The textures loaded from disk for the finished scene are destroyed; the
+                    // shared white texture stays.
+                    foreach (var texName in new[] { "_MainTex", "_NormalMap", "_Crack0_dispTexture", "_Crack1_dispTexture" }) {
+                        var tex = _wallMat.GetTexture(texName);
+                        if (tex != null && tex != _whiteTexture) { Destroy(tex); }
+                    }
                     Respawn(out startTime, out startPos, out endPos);
                     takeScreenshot = true;
                     iter++;

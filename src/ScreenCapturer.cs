@@ -43,6 +43,7 @@ public class ScreenCapturer : MonoBehaviour {
             RenderTexture.active = null; // added to avoid errors
             Destroy(rt);
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
 
             var filePath_withExten = Application.dataPath + "/" + _filePath_withExten;
             Directory.CreateDirectory(Path.GetDirectoryName(filePath_withExten));

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using StbImageSharp;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,7 @@ public class GeneratorTests {
         var material = Play(dir);
 
         var shots = new List<string>();
+        var lastScene = new List<Texture>();
         for (int frame = 0; frame < 100 && shots.Count < 4; frame++) {
             Engine.Step();
             foreach (var shot in Directory.GetFiles(dir + "/output", "*", SearchOption.AllDirectories).Except(shots)) {
@@ -46,9 +48,12 @@ public class GeneratorTests {
                 var crack0 = material.GetTexture("_Crack0_dispTexture");
                 if (shot.Contains("withCracks")) {
                     Assert.Equal(5, crack0.width);
+                    lastScene = new List<Texture> { material.GetTexture("_MainTex"), material.GetTexture("_NormalMap"), crack0 };
                 } else {
-                    Assert.Equal(32, crack0.width);
+                    Assert.All(ImageResult.FromMemory(((Texture2D)crack0).EncodeToPNG()).Data, b => Assert.Equal(255, b));
                     Assert.Same(crack0, material.GetTexture("_Crack1_dispTexture"));
+                    // The textures loaded for the scene before are destroyed.
+                    Assert.All(lastScene, tex => Assert.True(tex == null));
                 }
             }
         }
@@ -63,9 +68,9 @@ public class GeneratorTests {
         var dir = Directory.CreateTempSubdirectory().FullName;
         var material = Play(dir);
 
-        for (int frame = 0; frame < 20; frame++) { Engine.Step(); }
+        for (int frame = 0; frame < 50; frame++) { Engine.Step(); }
 
-        Assert.True(File.Exists(dir + "/output/withCracks/cracks0.png"));
+        Assert.True(File.Exists(dir + "/output/withCracks/cracks1.png"));
         Assert.Null(material.GetTexture("_MainTex"));
         Assert.Null(material.GetTexture("_Crack0_dispTexture"));
     }

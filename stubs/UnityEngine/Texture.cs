@@ -5,6 +5,7 @@
  */
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using StbImageSharp;
 using StbImageWriteSharp;
 
@@ -28,6 +29,7 @@ namespace UnityEngine {
     }
 
     public class Texture2D : Texture {
+        public static Texture2D whiteTexture { get; } = new Texture2D(4, 4, TextureFormat.RGBA32, false) { pixels = Enumerable.Repeat((byte)255, 64).ToArray() };
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear = false)
             : base(width, height, format == TextureFormat.RGB24 ? 3 : 4) { }
