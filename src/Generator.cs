@@ -149,7 +149,7 @@ public class Generator : MonoBehaviour {
     /// The start time is set last, after the texture files are loaded, so the loading time is not
     /// counted as part of the camera move.
     /// </summary>
-    private void Respawn(out float starTime_, out Vector3 startPos_, out Vector3 endPos_) {
+    private void Respawn(out float startTime_, out Vector3 startPos_, out Vector3 endPos_) {
         
         camera_start_end_pos(out startPos_, out endPos_);
         RndLighting();
@@ -177,7 +177,7 @@ public class Generator : MonoBehaviour {
         _wallMat.SetFloat("_WallDisplacement", UnityEngine.Random.Range(-0.05f, 0.05f));
         _wallMat.SetFloat("_CrackDisplacement", UnityEngine.Random.Range(-0.03f, -0.006f));
 
-        starTime_ = Time.time;
+        startTime_ = Time.time;
     }
 
     // pass white textures to reset the cracks
