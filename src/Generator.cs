@@ -247,21 +247,21 @@ public class Generator : MonoBehaviour {
         if (!Directory.Exists(_wallCracks_texPath)) { return; }
 
         var files = Directory.GetFiles(_wallCracks_texPath);
-        List<string> files2 = new List<string>(files.Length);
+        List<string> imageFiles = new List<string>(files.Length);
         
         for (int i = 0; i < files.Length; i++) {
             // Skips Unity's .meta sidecar files so that only image files can be picked.
             if (Path.GetExtension(files[i]) == ".meta") { continue; }
-            files2.Add(files[i]);
+            imageFiles.Add(files[i]);
         }
         files = null;
 
         // The two picks are independent and may be the same file.
-        int rndCrack_index = UnityEngine.Random.Range(0, files2.Count);
-        int rndCrack_index2 = UnityEngine.Random.Range(0, files2.Count);
-        Debug.Log(files2[rndCrack_index] + "  " + files2[rndCrack_index2]);
-        crack0_ = LoadPNG(files2[rndCrack_index], false);
-        crack1_ = LoadPNG(files2[rndCrack_index2], false);
+        int rndCrack_index = UnityEngine.Random.Range(0, imageFiles.Count);
+        int rndCrack_index2 = UnityEngine.Random.Range(0, imageFiles.Count);
+        Debug.Log(imageFiles[rndCrack_index] + "  " + imageFiles[rndCrack_index2]);
+        crack0_ = LoadPNG(imageFiles[rndCrack_index], false);
+        crack1_ = LoadPNG(imageFiles[rndCrack_index2], false);
     }
 
     public static Texture2D LoadPNG(string filePath, bool isNormalmap) { 
